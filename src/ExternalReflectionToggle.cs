@@ -12,5 +12,6 @@ public class ExternalReflectionToggle : MonoBehaviour {
 	
 	void Update ()
     {   
+        water.useReflection = enableReflection;
     }
 }
