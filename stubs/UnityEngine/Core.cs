@@ -164,7 +164,7 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Empties the scene, time and input, and puts the settable engine values back.
+        /// Empties the scene, time and input, and leaves the player out of the editor.
         /// </summary>
         public static void Reset()
         {
@@ -175,8 +175,6 @@ namespace UnityEngine
             Time.time = Time.deltaTime = 0;
             Time.timeScale = 1;
             Application.isEditor = false;
-            Application.platform = Application.thisPlatform;
-            QualitySettings.SetQualityLevel(QualitySettings.defaultLevel);
         }
 
         /// <summary>

@@ -27,17 +27,14 @@ namespace UnityEngine
 
     public static class Application
     {
-        internal static readonly RuntimePlatform thisPlatform =
-            OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer : OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
-
         public static bool isEditor { get; set; }
-        public static RuntimePlatform platform { get; set; } = thisPlatform;
+        public static RuntimePlatform platform { get; set; } =
+            OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer : OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
     }
 
     public static class QualitySettings
     {
-        internal const int defaultLevel = 3;
-        static int level = defaultLevel;
+        static int level = 3;
 
         public static string[] names { get; } = { "Very Low", "Low", "Medium", "High", "Very High", "Ultra" };
 
