@@ -14,7 +14,7 @@ using UnityEngine.UI;
 static class Program
 {
     static readonly List<Material> materials = new List<Material>();
-    static readonly List<string> properties = new List<string> { "_LightingMethod", "_CausticsTex", "_DepthTexture" };
+    static readonly HashSet<string> properties = new HashSet<string> { "_LightingMethod", "_CausticsTex", "_DepthTexture" };
 
     static void Main(string[] args)
     {
@@ -196,7 +196,7 @@ static class Program
         }
         foreach (var mat in materials.Union(Engine.scene.Select(g => g.GetComponent<Renderer>()?.sharedMaterial)).Where(m => m != null))
         {
-            var set = properties.Distinct().Select(n => mat.GetTexture(n) is Texture t ? $"{n}={Describe(t)}" : mat.GetFloat(n) != 0 ? $"{n}={mat.GetFloat(n)}" : null);
+            var set = properties.Select(n => mat.GetTexture(n) is Texture t ? $"{n}={Describe(t)}" : mat.GetFloat(n) != 0 ? $"{n}={mat.GetFloat(n)}" : null);
             Console.WriteLine($"Material {Name(mat)} ({mat.shader.name}): keywords [{string.Join(" ", mat.shaderKeywords)}] {string.Join(" ", set.Where(s => s != null))}");
         }
     }
