@@ -19,6 +19,8 @@ static class Program
     static void Main(string[] args)
     {
         Build(args.Length > 0 ? args[0] : "");
+        // The scene plays its first frame on load, so every Start has run before any input comes.
+        Engine.Frame(1 / 60f);
         string line;
         while ((line = Console.ReadLine()) != null)
         {
