@@ -49,7 +49,7 @@ public class BenchmarkReport : ScriptableObject {
         {
             if (currentQualityLevel == i)
             {
-                qualityLevel = QualitySettings.names[i];
+                qualityLevel = WWW.EscapeURL(QualitySettings.names[i]);
             }
         }
     }

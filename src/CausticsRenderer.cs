@@ -12,6 +12,7 @@ public class CausticsRenderer : MonoBehaviour
     private static Material m_CausticsRenderMat;
 
     public RenderTexture causticsTex;
+    private RenderTexture m_CausticsTex;
     public int resolution = 256;
 
     [Range(0, 1)]
@@ -55,7 +56,7 @@ public class CausticsRenderer : MonoBehaviour
         {
             // Made only when none is assigned: square at resolution, one 8-bit channel, repeat
             // wrap so the projector can tile it.
-            causticsTex = new RenderTexture(resolution, resolution, 0, RenderTextureFormat.R8) { name = "SWS_Caustics", wrapMode = TextureWrapMode.Repeat };
+            causticsTex = m_CausticsTex = new RenderTexture(resolution, resolution, 0, RenderTextureFormat.R8) { name = "SWS_Caustics", wrapMode = TextureWrapMode.Repeat };
         }
     }
 	
@@ -69,8 +70,8 @@ public class CausticsRenderer : MonoBehaviour
 
     private void OnDisable()
     {
-        // Destroyed on disable, so enabling again builds a fresh texture in OnEnable.
-        DestroyImmediate(causticsTex);
+        // Only the texture made in OnEnable is destroyed, so enabling again builds a fresh one.
+        if (m_CausticsTex) DestroyImmediate(m_CausticsTex);
     }
 
 }

@@ -31,6 +31,14 @@ public class CustomDepthBuffer : MonoBehaviour {
 		StartCoroutine (passRT ());
 	}
 
+	void OnDisable (){
+
+		StopAllCoroutines ();
+		Destroy (postMat);
+		Destroy (cam.targetTexture);
+		cam.targetTexture = null;
+	}
+
 	/// <summary>
 	/// Every image from this camera passes through the depth material.
 	/// </summary>
@@ -53,6 +61,7 @@ public class CustomDepthBuffer : MonoBehaviour {
 
 		cam.Render ();
 
+		if (cameraImage) Destroy (cameraImage);
 		cameraImage = new Texture2D (cam.pixelWidth, cam.pixelHeight, TextureFormat.RGB24, false);
 		// Copies from whichever render texture is active, here the camera's target.
 		cameraImage.ReadPixels (new Rect (0, 0, cam.pixelWidth, cam.pixelHeight), 0, 0);
@@ -62,6 +71,7 @@ public class CustomDepthBuffer : MonoBehaviour {
 		Texture2D texture = new Texture2D (cam.pixelWidth, cam.pixelHeight);
 		texture.ReadPixels (new Rect (0, 0, cam.pixelWidth, cam.pixelHeight), 0, 0);
 		texture.Apply ();
+		Destroy (texture);
 
 		targetMat.SetTexture ("_DepthTexture", cameraImage);
         		

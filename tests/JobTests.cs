@@ -203,6 +203,11 @@ public class JobTests
         Play(1);
         Assert.True(caustics.causticsTex);
         Assert.Same(caustics.causticsTex, caustics.causticsProjectorMat.GetTexture("_CausticsTex"));
+
+        var own = caustics.causticsTex = new RenderTexture(64, 64, 0);
+        caustics.gameObject.SetActive(false);
+        caustics.gameObject.SetActive(true);
+        Assert.Same(own, caustics.causticsTex);
     }
 
     [Fact]
@@ -218,6 +223,10 @@ public class JobTests
         Assert.Equal((320, 200, "Render Depth"), (first.width, first.height, depth.depthShader.name));
         Play(1);
         Assert.NotSame(first, depth.targetMat.GetTexture("_DepthTexture"));
+        Assert.False(first);
+        var target = camera.targetTexture;
+        camera.gameObject.SetActive(false);
+        Assert.False(target);
     }
 
     [Fact]

@@ -19,6 +19,8 @@ namespace UnityEngine
 
         public static void DestroyImmediate(Object obj) => obj.destroyed = true;
 
+        public static void Destroy(Object obj) => DestroyImmediate(obj);
+
         internal virtual Object Clone() => (Object)MemberwiseClone();
     }
 
@@ -61,6 +63,8 @@ namespace UnityEngine
             Engine.routines.Add(started);
             Engine.Step(started);
         }
+
+        public void StopAllCoroutines() => Engine.routines.RemoveAll(r => r.owner == this);
     }
 
     public class GameObject : Object

@@ -134,9 +134,6 @@ namespace UnityEngine
 
     public class Shader : Object
     {
-        /// <summary>
-        /// A shader of that name: no shader code runs here.
-        /// </summary>
         public static Shader Find(string name) => new Shader { name = name };
     }
 
@@ -203,7 +200,7 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Nothing is drawn, so there are no pixels to copy from the active render texture.
+        /// Nothing is drawn, so there are no pixels to copy.
         /// </summary>
         public void ReadPixels(Rect source, int destX, int destY) { }
 
@@ -212,9 +209,6 @@ namespace UnityEngine
 
     public static class Graphics
     {
-        /// <summary>
-        /// Draws nothing.
-        /// </summary>
         public static void Blit(Texture source, RenderTexture dest, Material mat) { }
     }
 }
