@@ -166,7 +166,7 @@ public class Benchmarker : MonoBehaviour
             yield return null;
         }
 
-        WWW www = new WWW(report.submissionURL());
+        WWW www = new WWW(submissionURL);
         Log("Sending benchmark report...");
         yield return www;
         if (www.error == null)
