@@ -1,6 +1,6 @@
-// The start: it does the host's part for the scripts in src/. It builds one scene from their real
-// classes, wires their fields as an inspector would, plays frames on the engine stand-in, takes the
-// commands of standard input and prints what the screen would show.
+// The host for the scripts in src/: it builds one scene from their real classes, wires their fields
+// as an inspector would, plays frames on the engine stand-in, takes the commands of standard input
+// and prints what the screen would show.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

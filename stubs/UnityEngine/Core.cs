@@ -150,7 +150,7 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// The stand-in's own frame loop, driven by the host: the start in examples/Scene, or a test.
+    /// The stand-in's own frame loop, driven by the host: examples/Scene or a test.
     /// </summary>
     public static class Engine
     {

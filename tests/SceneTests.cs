@@ -12,11 +12,11 @@ using Environment = Benchmarker.BenchmarkEnvironment;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// One test a job of the scene, run through the stand-in's frame loop with fixed frame times.
+/// What the scene does, run through the stand-in's frame loop with fixed frame times.
 /// </summary>
-public class JobTests
+public class SceneTests
 {
-    public JobTests() => Engine.Reset();
+    public SceneTests() => Engine.Reset();
 
     static void Play(int frames, float seconds = 1 / 64f)
     {
